@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component with no behaviour.
+/// </summary>
+public class EpisodeObjectToDelete : MonoBehaviour
+{
+    
+
+}
