@@ -32,7 +32,7 @@ public static class GameScenes
     static GameObject Kept(string name)
     {
         GameObject go = Make(name);
-        Object.DontDestroyOnLoad(go);
+        go.AddComponent<DontDestroyOnLoadScript>();
         return go;
     }
 
@@ -83,8 +83,10 @@ public static class GameScenes
 
     static void BuildStartup()
     {
-        GameObject holder = Kept("Prefabs");
+        // The prefabs, as assets: never woken, kept across loads.
+        GameObject holder = Make("Prefabs");
         holder.SetActive(false);
+        Object.DontDestroyOnLoad(holder);
         GameObject rope = Rope(holder);
 
         GameControllerScript game = Kept("GameController").AddComponent<GameControllerScript>();
