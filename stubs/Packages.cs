@@ -32,7 +32,7 @@ namespace PicoGames.Utilities
             Points[index] = position;
         }
 
-        public Vector3 Evaluate(float t)
+        internal Vector3 Evaluate(float t)
         {
             int segments = ControlCount;
             int s = Mathf.FloorToInt(Mathf.Clamp01(t) * segments);
