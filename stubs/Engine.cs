@@ -92,8 +92,6 @@ namespace UnityEngine
             if (Host.building) Host.built.Add(this);
         }
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeInHierarchy
         {
             get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -159,7 +157,6 @@ namespace UnityEngine
         public GameObject gameObject;
 
         public Transform transform { get { return gameObject.transform; } }
-        public string tag { get { return gameObject.tag; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

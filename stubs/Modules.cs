@@ -141,7 +141,7 @@ namespace UnityEngine
     }
 
     // Physics, with no simulation: bodies keep what the scripts and the host set.
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { VelocityChange }
 
     public enum ConfigurableJointMotion { Locked, Limited, Free }
 
@@ -150,13 +150,12 @@ namespace UnityEngine
         public bool useGravity = true;
         public bool isKinematic;
         public float drag;
-        public float mass = 1f;
         public Vector3 velocity;
 
+        /// <summary>The only mode that the scripts use: a change of velocity.</summary>
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            float scale = mode == ForceMode.Force ? Time.deltaTime / mass : mode == ForceMode.Acceleration ? Time.deltaTime : mode == ForceMode.Impulse ? 1f / mass : 1f;
-            velocity = velocity + force * scale;
+            velocity = velocity + force;
         }
     }
 
@@ -191,8 +190,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
-        public Vector3 point;
     }
 
     public static class Physics
@@ -214,7 +211,7 @@ namespace UnityEngine
                 float distance = along - Mathf.Sqrt(c.radius * c.radius - offSquared);
                 if (distance < 0f || distance > maxDistance) continue;
                 maxDistance = distance;
-                hitInfo = new RaycastHit { collider = c, distance = distance, point = origin + d * distance };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider != null;
         }
