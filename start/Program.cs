@@ -2,10 +2,12 @@ using System;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.VR;
 
 /// <summary>
-/// The start: plays Unity's part. Opens a scene (Startup unless named), runs a second of frames,
-/// then reads one command a line from standard input.
+/// The start: plays Unity's part. Opens a scene (Startup unless named) on a platform (LinuxPlayer
+/// unless named), with VR when "vr" follows, runs a second of frames, then reads one command a
+/// line from standard input.
 /// </summary>
 public static class Program
 {
@@ -17,7 +19,12 @@ public static class Program
             Console.WriteLine("unknown scene: " + scene);
             return;
         }
-        Open(scene, "PlayerPrefs.txt");
+        if (args.Length > 1 && Array.IndexOf(Enum.GetNames<RuntimePlatform>(), args[1]) < 0)
+        {
+            Console.WriteLine("unknown platform: " + args[1]);
+            return;
+        }
+        Open(scene, "PlayerPrefs.txt", args.Length > 1 ? Enum.Parse<RuntimePlatform>(args[1]) : RuntimePlatform.LinuxPlayer, args.Length > 2 && args[2] == "vr");
         string line;
         while (!Host.quit && (line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
@@ -25,10 +32,12 @@ public static class Program
         }
     }
 
-    /// <summary>Resets the engine, opens the scene and runs its first second.</summary>
-    public static void Open(string scene, string prefsPath)
+    /// <summary>Resets the engine, sets the platform and VR, opens the scene and runs its first second.</summary>
+    public static void Open(string scene, string prefsPath, RuntimePlatform platform = RuntimePlatform.LinuxPlayer, bool vr = false)
     {
         Host.Reset(prefsPath);
+        Application.platform = platform;
+        VRSettings.enabled = vr;
         GameScenes.Register();
         Host.LoadScene(scene);
         Host.Run(1f);
@@ -72,6 +81,23 @@ public static class Program
                 case "mouse":
                     Host.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f);
                     break;
+                case "touch":
+                    if (w.Length == 1) Host.touches.Clear();
+                    else Host.touches.Add(new Touch { position = new Vector2(Number(w[1]), Number(w[2])) });
+                    break;
+                case "axis":
+                    float value = Number(w[w.Length - 1]);
+                    Host.axes[string.Join(" ", w, 1, w.Length - 2)] = value;
+                    break;
+                case "hand":
+                    VRNode node;
+                    if (!Enum.TryParse(w[1], out node))
+                    {
+                        Console.WriteLine("unknown hand " + w[1]);
+                        return;
+                    }
+                    InputTracking.rotations[node] = Quaternion.Euler(Number(w[2]), Number(w[3]), Number(w[4]));
+                    break;
                 case "aim":
                     Transform head = GameObject.FindGameObjectWithTag("MainCamera").transform;
                     head.rotation = Quaternion.LookRotation(target.transform.position - head.position);
@@ -82,6 +108,8 @@ public static class Program
                 case "hit":
                     GameObject other = Host.Find(w[2]);
                     if (other == null) Console.WriteLine("no object named " + w[2]);
+                    else if (target.GetComponent<Collider>() == null) Console.WriteLine(target.name + " has no collider");
+                    else if (other.GetComponent<Collider>() == null) Console.WriteLine(other.name + " has no collider");
                     else Host.Contact(target, other);
                     break;
                 case "send":
@@ -103,7 +131,8 @@ public static class Program
 
     static void Show(GameObject go, string indent)
     {
-        string line = indent + go.name + (go.activeInHierarchy ? ": active" : ": inactive");
+        string line = indent + go.name + (go.activeInHierarchy ? ": active" : ": inactive")
+            + ", at " + go.transform.position + ", turned " + go.transform.eulerAngles;
         Text text = go.GetComponent<Text>();
         if (text != null) line += ", text \"" + text.text.Replace("\n", " | ") + "\"";
         Image image = go.GetComponent<Image>();

@@ -389,6 +389,7 @@ namespace UnityEngine
             Application.platform = RuntimePlatform.LinuxPlayer;
             Application.systemLanguage = SystemLanguage.English;
             VR.VRSettings.enabled = false;
+            VR.InputTracking.rotations.Clear();
             Purchasing.UnityPurchasing.paidByTest = false;
             GUI.boxes.Clear();
             PlayerPrefs.Open(prefsPath);

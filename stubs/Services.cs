@@ -14,11 +14,18 @@ namespace UnityEngine.VR
         public static bool enabled;
     }
 
-    /// <summary>No tracked hand here: zero and identity.</summary>
+    /// <summary>Hands turned by the host; identity is an untracked hand. Positions stay zero.</summary>
     public static class InputTracking
     {
+        public static Dictionary<VRNode, Quaternion> rotations = new Dictionary<VRNode, Quaternion>();
+
         public static Vector3 GetLocalPosition(VRNode node) { return Vector3.zero; }
-        public static Quaternion GetLocalRotation(VRNode node) { return Quaternion.identity; }
+
+        public static Quaternion GetLocalRotation(VRNode node)
+        {
+            Quaternion rotation;
+            return rotations.TryGetValue(node, out rotation) ? rotation : Quaternion.identity;
+        }
     }
 }
 

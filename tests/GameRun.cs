@@ -14,11 +14,11 @@ public class GameRun : IDisposable
     readonly StringWriter output = new StringWriter();
 
     /// <summary>A saved progress code, or null to keep the file that the last run left.</summary>
-    public GameRun(string progress = "", string scene = "Startup")
+    public GameRun(string progress = "", string scene = "Startup", RuntimePlatform platform = RuntimePlatform.LinuxPlayer, bool vr = false)
     {
         if (progress != null) File.WriteAllText(prefs, progress == "" ? "" : "ProgressCode\t" + progress + "\n");
         Console.SetOut(output);
-        Program.Open(scene, prefs);
+        Program.Open(scene, prefs, platform, vr);
     }
 
     public static GameControllerScript Game { get { return GameControllerScript.instance; } }

@@ -214,9 +214,7 @@ public class JobTests
     [Fact]
     public void EscapeOnAndroidVrOpensTheQuitDialogOnAShortPress()
     {
-        using GameRun run = new GameRun();
-        Application.platform = RuntimePlatform.Android;
-        UnityEngine.VR.VRSettings.enabled = true;
+        using GameRun run = new GameRun(platform: RuntimePlatform.Android, vr: true);
         run.Do("key Escape", "wait 0.1");
         Assert.False(Host.quit);
         Assert.Equal(1, run.Count("[ovr] ConfirmQuit"));
@@ -266,7 +264,7 @@ public class JobTests
     public void ControlMapperListsHeldKeysAndAxes()
     {
         using GameRun run = new GameRun();
-        Host.axes["Mouse X"] = 0.5f;
+        run.Do("axis Mouse X 0.5");
         Host.keys.Add(KeyCode.R);
         run.Do("wait 0.1");
         Assert.Equal("R\nMouse X = 0.5", run["ControlMapper"].GetComponent<Text>().text);
@@ -296,15 +294,22 @@ public class JobTests
     }
 
     [Fact]
-    public void PointerFollowsTheHeadOrTheTouch()
+    public void PointerFollowsTheHeadTheTouchOrTheHand()
     {
-        using GameRun run = new GameRun();
-        run.Do("aim Episode2Icon", "wait 0.1");
-        Assert.Equal(run["MainCamera"].transform.forward, run["Controller"].transform.forward);
-        Application.platform = RuntimePlatform.Android;
-        VRcontrollerScript.instance.ChangeControlType();
-        Host.touches.Add(new Touch { position = new Vector2(1900f, 540f) });
-        run.Do("wait 0.1");
-        Assert.True(run["Controller"].transform.forward.x > 0.5f);
+        using (GameRun run = new GameRun())
+        {
+            run.Do("aim Episode2Icon", "wait 0.1");
+            Assert.Equal(run["MainCamera"].transform.forward, run["Controller"].transform.forward);
+        }
+        using (GameRun run = new GameRun(platform: RuntimePlatform.Android))
+        {
+            run.Do("touch 1900 540", "wait 0.1");
+            Assert.True(run["Controller"].transform.forward.x > 0.5f);
+        }
+        using (GameRun run = new GameRun(platform: RuntimePlatform.WindowsPlayer, vr: true))
+        {
+            run.Do("aim Episode2Icon", "hand RightHand 0 -90 0", "wait 0.1");
+            Assert.Equal(new Vector3(-1f, 0f, 0f), run["Controller"].transform.forward);
+        }
     }
 }

@@ -168,10 +168,7 @@ public class RuleTests
     [Fact]
     public void GazeHeldOnAButtonPressesItAfterOneAndAHalfSeconds()
     {
-        using GameRun run = new GameRun();
-        Application.platform = RuntimePlatform.Android;
-        UnityEngine.VR.VRSettings.enabled = true;
-        VRcontrollerScript.instance.ChangeControlType();
+        using GameRun run = new GameRun(platform: RuntimePlatform.Android, vr: true);
         run.Do("aim Episode1Icon", "wait 0.1", "aim E1Level1", "wait 1.3");
         Assert.True(run["SightPointer"].transform.localScale.x > 4f);
         Assert.Equal(0, run.Count("[sound] Teleport"));
