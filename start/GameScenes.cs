@@ -207,7 +207,7 @@ public static class GameScenes
     static GameObject BuildLevel(string name, int kind, GameObject parent, GameObject rope)
     {
         GameObject level = Make(name, parent);
-        Make("LevelPointer", level, 0f, 0f, -2f).AddComponent<CameraHolderPointer>();
+        Make("LevelPointer", level, 0f, 0f, -3f).AddComponent<CameraHolderPointer>();
 
         GameObject candy = Make("Candy", level, 0f, 1f, 4f);
         candy.AddComponent<Rigidbody>();

@@ -55,7 +55,7 @@ public class JobTests
         run.Enter(1, 1);
         Assert.Equal(1, run.Count("[sound] Teleport"));
         Assert.Equal("Level1(Clone)", GameRun.Game.loadedLevel.name);
-        Assert.Equal(new Vector3(0f, 0f, -2f), run["CameraRig"].transform.position);
+        Assert.Equal(new Vector3(0f, 0f, -3f), run["CameraRig"].transform.position);
         Assert.Equal("Panoramas/E1L1", run["Panorama"].GetComponent<Renderer>().material.mainTexture.name);
         Assert.Equal("Sky1", run["Sky"].GetComponent<Skybox>().material.name);
         Assert.Equal(1, run.Count("[sound] Episode1Theme"));
@@ -283,7 +283,7 @@ public class JobTests
     public void LevelEditorPlaysALevelAlone()
     {
         using GameRun run = new GameRun("", "LevelEditor");
-        Assert.Equal(new Vector3(0f, 0f, -2f), run["CameraRig"].transform.position);
+        Assert.Equal(new Vector3(0f, 0f, -3f), run["CameraRig"].transform.position);
         run.Do("hit Candy DeathZone", "wait 0.1");
         Assert.False(run.Gone("BrokenCandy(Clone)"));
         Assert.Equal(1, run.Count("[animation] CandyCatcher: SadAnimation"));
@@ -303,8 +303,9 @@ public class JobTests
         }
         using (GameRun run = new GameRun(platform: RuntimePlatform.Android))
         {
-            run.Do("touch 1900 540", "wait 0.1");
-            Assert.True(run["Controller"].transform.forward.x > 0.5f);
+            run.Do("aim Episode1Icon", "wait 0.1", "aim E1Level1", "wait 0.1", "touch 960 540", "wait 0.1", "touch", "wait 1");
+            run.Do("hit Candy CatcherZone", "wait 0.1", "aim Candy", "touch 830 668", "wait 0.1");
+            Assert.Null(run["Link_[3]"].GetComponent<CharacterJoint>());
         }
         using (GameRun run = new GameRun(platform: RuntimePlatform.WindowsPlayer, vr: true))
         {
