@@ -131,6 +131,7 @@ public class CandyScript : MonoBehaviour
     public void Ate()
     {
         print("Ate candy");
+        isAlife = false;
         Destroy(this.gameObject);
     }
 }

@@ -34,7 +34,10 @@ public class EpisodeUIScript : MonoBehaviour
     void Awake()
     {
         // Included inactive children, because the level list starts hidden.
-        selectLevelUI = GetComponentInChildren<SelectLevelUIScript>(true);
+        if(selectLevelUI == null)
+        {
+            selectLevelUI = GetComponentInChildren<SelectLevelUIScript>(true);
+        }
     }
 
     // Use this for initialization

@@ -9,6 +9,7 @@ public class MayatnikCollider : MonoBehaviour
         // Holds only one candy at a time; later triggers are ignored until it is released.
         if (mayatnicScript.catchedCandy != null) return;
         CandyScript candyScript = collider.gameObject.GetComponent<CandyScript>();
+        if (candyScript == null) return;
         mayatnicScript.Catch(candyScript);
     }
 

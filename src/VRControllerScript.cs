@@ -285,7 +285,7 @@ public class VRcontrollerScript : MonoBehaviour {
 	public float angluarSpeedForSightCut = 80;
 	private float timerPressButton;
 
-	private float timestartPress;
+	private float timestartPress = -1f;
 	private float lastUseButton;
 
 	public Transform sightButtonPointer;
@@ -305,12 +305,17 @@ public class VRcontrollerScript : MonoBehaviour {
 			if (actionButtonType == ActionButtonType.touch) {
 
 				Vector2 touchPos = Vector3.zero;
+				int touchNum = 0;
 
 				for (int i = 0; i < Input.touchCount; i++) {
 					Touch ttouch = Input.GetTouch(i);
 					if (ttouch.position.y > Screen.height*0.3f) {
 						touchPos = touchPos + ttouch.position;
+						touchNum++;
 					}
+				}
+				if (touchNum > 0) {
+					touchPos = touchPos / touchNum;
 				}
 
 				lookAtPoint = Vector3.zero;

@@ -306,6 +306,9 @@ public class JobTests
             run.Do("aim Episode1Icon", "wait 0.1", "aim E1Level1", "wait 0.1", "touch 960 540", "wait 0.1", "touch", "wait 1");
             run.Do("hit Candy CatcherZone", "wait 0.1", "aim Candy", "touch 830 668", "wait 0.1");
             Assert.Null(run["Link_[3]"].GetComponent<CharacterJoint>());
+            Vector3 oneFinger = run["Controller"].transform.forward;
+            run.Do("touch", "touch 730 668", "touch 930 668", "wait 0.1");
+            Assert.True(Vector3.Distance(oneFinger, run["Controller"].transform.forward) < 0.001f);
         }
         using (GameRun run = new GameRun(platform: RuntimePlatform.WindowsPlayer, vr: true))
         {

@@ -88,7 +88,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void SpiderFollowsTheLinksAndSparesTheCandyOfACutRope()
+    public void SpiderFollowsTheLinksAndSparesTheCandyOfACutRopeOrAnEatenCandy()
     {
         using (GameRun run = new GameRun("1:5;0:0;0:0*0:0"))
         {
@@ -103,6 +103,12 @@ public class RuleTests
             run.Do("hit Candy SpiderZone", "wait 0.1", "aim Link_[2]", "key Mouse0", "wait 4");
             Assert.False(run.Gone("Candy"));
             Assert.True(run.Gone("Spider"));
+        }
+        using (GameRun run = new GameRun("1:5;0:0;0:0*0:0"))
+        {
+            run.Enter(1, 2);
+            run.Do("hit Candy SpiderZone", "wait 0.5", "hit Candy CandyCatcher", "wait 3");
+            Assert.Equal(0, run.Count("Destroy candy"));
         }
     }
 
