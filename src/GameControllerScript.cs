@@ -169,29 +169,27 @@ public class GameControllerScript : MonoBehaviour
             PlayerPrefs.Save();
             return;
         }
-        char[] sep1 = { '*' };
-        char[] sep2 = { ';' };
-        char[] sep3 = { ':' };
+        char[] episodeSeparator = { '*' };
+        char[] levelSeparator = { ';' };
+        char[] valueSeparator = { ':' };
 
-        string[] stringSep1 = code.Split(sep1);
+        string[] episodeCodes = code.Split(episodeSeparator);
         // Extra episodes or levels in the string are ignored, and missing ones keep their
         // inspector values, so adding levels to a build keeps old saves loadable.
-        for (int epis = 0; epis < episodes.Length && epis < stringSep1.Length; epis++)
+        for (int epis = 0; epis < episodes.Length && epis < episodeCodes.Length; epis++)
         {
-            string[] stringSep2 = stringSep1[epis].Split(sep2);
+            string[] levelCodes = episodeCodes[epis].Split(levelSeparator);
             for (int lev = 0; lev < episodes[epis].levels.Length; lev++)
             {
-                if (lev < stringSep2.Length)
+                if (lev < levelCodes.Length)
                 {
-                    string[] stringSep3 = stringSep2[lev].Split(sep3);
+                    string[] levelValues = levelCodes[lev].Split(valueSeparator);
                     // Entries without exactly one ':' are skipped. int.Parse throws on non-numeric
                     // text, which would abort loading.
-                    if (stringSep3.Length == 2)
+                    if (levelValues.Length == 2)
                     {
-                        int _stars = int.Parse(stringSep3[0]);
-                        episodes[epis].levels[lev].stars = _stars;
-                        int _bestTime = int.Parse(stringSep3[1]);
-                        episodes[epis].levels[lev].bestTime = _bestTime;
+                        episodes[epis].levels[lev].stars = int.Parse(levelValues[0]);
+                        episodes[epis].levels[lev].bestTime = int.Parse(levelValues[1]);
                     }
                 }
             }
@@ -213,7 +211,7 @@ public class GameControllerScript : MonoBehaviour
     {
         if (Advertisement.IsReady("video"))
         {
-            ShowOptions options = new ShowOptions { resultCallback = HandleShowResult1 };
+            ShowOptions options = new ShowOptions { resultCallback = HandleVideoAdsResult };
             Advertisement.Show("video", options);
         }
     }
@@ -221,7 +219,7 @@ public class GameControllerScript : MonoBehaviour
     /// <summary>
     /// Only logs the outcome of the periodic video ad to analytics; gameplay is unaffected.
     /// </summary>
-    void HandleShowResult1(ShowResult result)
+    void HandleVideoAdsResult(ShowResult result)
     {
         switch (result)
         {
@@ -250,7 +248,7 @@ public class GameControllerScript : MonoBehaviour
     {
         if (Advertisement.IsReady("rewardedVideo"))
         {
-            ShowOptions options = new ShowOptions { resultCallback = HandleShowResult2 };
+            ShowOptions options = new ShowOptions { resultCallback = HandleSkipLevelVideoResult };
             Advertisement.Show("rewardedVideo", options);
         }
     }
@@ -259,7 +257,7 @@ public class GameControllerScript : MonoBehaviour
     /// Only a finished rewarded video skips the level. It grants three stars and ends the level as
     /// if it had been played.
     /// </summary>
-    void HandleShowResult2(ShowResult result)
+    void HandleSkipLevelVideoResult(ShowResult result)
     {
         switch (result)
         {
@@ -599,7 +597,7 @@ public class GameControllerScript : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
 
         fadeStartTime = Time.time;
-        fadeEndTime = fadeStartTime + 1f * fadeTime;
+        fadeEndTime = fadeStartTime + fadeTime;
         while (Time.time < fadeEndTime)
         {
             float alpha = (Time.time - fadeStartTime) / (fadeEndTime - fadeStartTime);

@@ -195,8 +195,8 @@ public class RuleTests
         Assert.Equal(1, run.Count("[ad] video"));
         level.StopStartNewLevel();
 
-        Call(game, "HandleShowResult2", ShowResult.Skipped);
-        Call(game, "HandleShowResult2", ShowResult.Failed);
+        Call(game, "HandleSkipLevelVideoResult", ShowResult.Skipped);
+        Call(game, "HandleSkipLevelVideoResult", ShowResult.Failed);
         Assert.Equal(0, run.Count("[analytics] SkipVideo result=finished"));
 
         UnityPurchasing.paidByTest = true;
