@@ -78,11 +78,11 @@ public class CandyScript : MonoBehaviour
         // controller's is used.
         if(LevelEditorHelper.instance != null)
         {
-            bc = Instantiate(LevelEditorHelper.instance.brokenCandy, transform.position, transform.rotation) as GameObject;
+            bc = Instantiate(LevelEditorHelper.instance.brokenCandy, transform.position, transform.rotation);
         }
         else
         {
-            bc = Instantiate(GameControllerScript.instance.brokenCandy, transform.position, transform.rotation) as GameObject;
+            bc = Instantiate(GameControllerScript.instance.brokenCandy, transform.position, transform.rotation);
         }
         Rigidbody[] bcRigs = bc.GetComponentsInChildren<Rigidbody>();
         for(int i = 0; i < bcRigs.Length; i++)

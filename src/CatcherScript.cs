@@ -13,12 +13,11 @@ public class CatcherScript : MonoBehaviour
 
     public void Catch(CandyScript candy)
     {
-        GameObject tr = Instantiate(ropePrefab, transform.position, Quaternion.identity) as GameObject;
-        Spline ropeSpline = tr.GetComponent<Spline>();
+        GameObject rope = Instantiate(ropePrefab, transform.position, Quaternion.identity);
+        Spline ropeSpline = rope.GetComponent<Spline>();
         ropeSpline.Reset();
         // Points with index divisible by 3 are placed first, the rest after, all evenly along the
         // straight line from catcher to candy.
-        int controlCount = ropeSpline.ControlCount + 1;
         int pointCount = ropeSpline.Points.Length;
         for (int i = 0; i < pointCount; i++)
         {
@@ -35,12 +34,12 @@ public class CatcherScript : MonoBehaviour
                 ropeSpline.SetPoint(i, Vector3.Lerp(transform.position, candy.transform.position, i / (float)(pointCount - 1)));
             }
         }
-        QuickRope qr = tr.GetComponent<QuickRope>();
+        QuickRope qr = rope.GetComponent<QuickRope>();
         qr.Generate();
 
         
         // Joints are added a frame later, once Generate has created the link children.
-        StartCoroutine(GenerateLinks(tr, candy));
+        StartCoroutine(GenerateLinks(rope, candy));
     }
 
     IEnumerator GenerateLinks(GameObject rope, CandyScript cs)
@@ -66,10 +65,8 @@ public class CatcherScript : MonoBehaviour
             
         }
 
-        GameObject ropeEndGoToLink = null;
         // Link_[0] sits at the candy end and is locked to the candy's body.
-        Transform tr2 = rope.transform.Find("Link_[0]");
-        ropeEndGoToLink = tr2.gameObject;
+        GameObject ropeEndGoToLink = rope.transform.Find("Link_[0]").gameObject;
 
         if (ropeEndGoToLink != null)
         {

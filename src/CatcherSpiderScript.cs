@@ -20,18 +20,17 @@ public class CatcherSpiderScript : MonoBehaviour
 
     Transform[] ropeTransforms;
 
-    RopeRenderer ropeS;
+    RopeRenderer ropeRenderer;
 
     CandyScript catchedCandy;
 
     public void Catch(CandyScript candy)
     {
         catchedCandy = candy;
-        GameObject tr = Instantiate(ropePrefab, transform.position, Quaternion.identity) as GameObject;
-        ropeS = tr.GetComponentInChildren<RopeRenderer>();
-        Spline ropeSpline = tr.GetComponent<Spline>();
+        GameObject rope = Instantiate(ropePrefab, transform.position, Quaternion.identity);
+        ropeRenderer = rope.GetComponentInChildren<RopeRenderer>();
+        Spline ropeSpline = rope.GetComponent<Spline>();
         ropeSpline.Reset();
-        int controlCount = ropeSpline.ControlCount + 1;
         int pointCount = ropeSpline.Points.Length;
         for (int i = 0; i < pointCount; i++)
         {
@@ -47,11 +46,11 @@ public class CatcherSpiderScript : MonoBehaviour
                 ropeSpline.SetPoint(i, Vector3.Lerp(transform.position, candy.transform.position, i / (float)(pointCount - 1)));
             }
         }
-        QuickRope qr = tr.GetComponent<QuickRope>();
+        QuickRope qr = rope.GetComponent<QuickRope>();
         qr.Generate();
 
 
-        StartCoroutine(GenerateLinks(tr, candy));
+        StartCoroutine(GenerateLinks(rope, candy));
 
         spiderCatchTime = Time.time;
 
@@ -82,9 +81,7 @@ public class CatcherSpiderScript : MonoBehaviour
 
         }
 
-        GameObject ropeEndGoToLink = null;
-        Transform tr2 = rope.transform.Find("Link_[0]");
-        ropeEndGoToLink = tr2.gameObject;
+        GameObject ropeEndGoToLink = rope.transform.Find("Link_[0]").gameObject;
 
         if (ropeEndGoToLink != null)
         {
@@ -126,7 +123,7 @@ public class CatcherSpiderScript : MonoBehaviour
                 if(spiderGO != null)
                 {
                     // A cut rope removes the spider and spares the candy.
-                    if (ropeS.isBroken)
+                    if (ropeRenderer.isBroken)
                     {
                         Destroy(spiderGO.gameObject);
                     }
