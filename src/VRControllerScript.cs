@@ -111,21 +111,13 @@ public class VRcontrollerScript : MonoBehaviour {
 
 	void DoMainAction()
 	{
-		float angleDiff = 0;
-
-		if (lastFireVector != Vector3.zero) {
-			angleDiff = Vector3.Angle (actionTransform.TransformDirection (Vector3.forward),
-			                                              lastFireVector);
-		}
-
-		int counts = 0;
-		counts = 1;
+		int counts = 1;
 
 		// With counts at 1 the lerp factor is 1, so only the current position and direction are
 		// tested. The last-fire values have no effect here.
 		for (int i = 1; i <= counts; i++) {
-			Vector3 lerpedStartPos = Vector3.Lerp(lastFirePos, actionTransform.position, (float)i/(float)counts);
-			Vector3 lerpedVector = Vector3.Lerp(lastFireVector, actionTransform.TransformDirection(Vector3.forward), (float)i/(float)counts);
+			Vector3 lerpedStartPos = Vector3.Lerp(lastFirePos, actionTransform.position, (float)i/counts);
+			Vector3 lerpedVector = Vector3.Lerp(lastFireVector, actionTransform.TransformDirection(Vector3.forward), (float)i/counts);
 			
 			for (int j = 0; j < ropesJoints.Length; j++) {
 				// Destroyed joints stay in the cached array, so entries are checked on every pass.
@@ -177,33 +169,32 @@ public class VRcontrollerScript : MonoBehaviour {
 		if (actionButtonType == ActionButtonType.controller) {
 			if (controlType == ControlType.viveController) {
 
-				bool st = Input.GetKey (KeyCode.Joystick1Button0) ||
-				          Input.GetKey (KeyCode.Joystick1Button1) ||
-				          Input.GetKey (KeyCode.Joystick1Button2) ||
-				          Input.GetKey (KeyCode.Joystick1Button3) ||
-				          Input.GetKey (KeyCode.Joystick1Button4) ||
-				          Input.GetKey (KeyCode.Joystick1Button5) ||
-				          Input.GetKey (KeyCode.Joystick1Button6) ||
-				          Input.GetKey (KeyCode.Joystick1Button7) ||
-				          Input.GetKey (KeyCode.Joystick1Button8) ||
-				          Input.GetKey (KeyCode.Joystick1Button9) ||
-				          Input.GetKey (KeyCode.Joystick1Button10) ||
-				          Input.GetKey (KeyCode.Joystick1Button11) ||
-				          Input.GetKey (KeyCode.Joystick1Button12) ||
-				          Input.GetKey (KeyCode.Joystick1Button13) ||
-				          Input.GetKey (KeyCode.Joystick1Button14) ||
-				          Input.GetKey (KeyCode.Joystick1Button15) ||
-				          Input.GetKey (KeyCode.Joystick1Button16) ||
-				          Input.GetKey (KeyCode.Joystick1Button17) ||
-				          Input.GetKey (KeyCode.Joystick1Button18) ||
-				          Input.GetKey (KeyCode.Joystick1Button19) ||
-				          Input.GetMouseButton (0);
-				return st;
+				return Input.GetKey (KeyCode.Joystick1Button0) ||
+				       Input.GetKey (KeyCode.Joystick1Button1) ||
+				       Input.GetKey (KeyCode.Joystick1Button2) ||
+				       Input.GetKey (KeyCode.Joystick1Button3) ||
+				       Input.GetKey (KeyCode.Joystick1Button4) ||
+				       Input.GetKey (KeyCode.Joystick1Button5) ||
+				       Input.GetKey (KeyCode.Joystick1Button6) ||
+				       Input.GetKey (KeyCode.Joystick1Button7) ||
+				       Input.GetKey (KeyCode.Joystick1Button8) ||
+				       Input.GetKey (KeyCode.Joystick1Button9) ||
+				       Input.GetKey (KeyCode.Joystick1Button10) ||
+				       Input.GetKey (KeyCode.Joystick1Button11) ||
+				       Input.GetKey (KeyCode.Joystick1Button12) ||
+				       Input.GetKey (KeyCode.Joystick1Button13) ||
+				       Input.GetKey (KeyCode.Joystick1Button14) ||
+				       Input.GetKey (KeyCode.Joystick1Button15) ||
+				       Input.GetKey (KeyCode.Joystick1Button16) ||
+				       Input.GetKey (KeyCode.Joystick1Button17) ||
+				       Input.GetKey (KeyCode.Joystick1Button18) ||
+				       Input.GetKey (KeyCode.Joystick1Button19) ||
+				       Input.GetMouseButton (0);
 			}
 		}
 		
 		if (actionButtonType == ActionButtonType.sight) {
-			bool st = Input.GetKey (KeyCode.Joystick1Button0) ||
+			bool buttonPressed = Input.GetKey (KeyCode.Joystick1Button0) ||
 				Input.GetKey (KeyCode.Joystick1Button1) ||
 				Input.GetKey (KeyCode.Joystick1Button2) ||
 				Input.GetKey (KeyCode.Joystick1Button3) ||
@@ -225,23 +216,22 @@ public class VRcontrollerScript : MonoBehaviour {
 				Input.GetKey (KeyCode.Joystick1Button19);
 			// Returning here skips the sweep-speed update, so lastPointPos keeps its older
 			// direction while a button is held.
-			if (st) {
+			if (buttonPressed) {
 				lastUseButton = Time.time;
 				return true;
 				
 			}
-			bool ab = true;
-			if (ab)
+			bool canSweepCut = true;
 			if (GameControllerScript.instance != null) {
 				// Sweep cutting stays off only while a game controller exists and has no loaded
 				// level.
 				if (GameControllerScript.instance.loadedLevel == null) {
-					ab = false;
+					canSweepCut = false;
 				}
 			}
 
 
-			if (ab){
+			if (canSweepCut){
 				// Sweep speed in degrees per second, smoothed by averaging half of the previous
 				// value with half of the new one. For example, 2° turned in a 1/60 s frame reads
 				// 120°/s, so from 0 the smoothed value becomes 60 and stays below the default
@@ -308,9 +298,9 @@ public class VRcontrollerScript : MonoBehaviour {
 				int touchNum = 0;
 
 				for (int i = 0; i < Input.touchCount; i++) {
-					Touch ttouch = Input.GetTouch(i);
-					if (ttouch.position.y > Screen.height*0.3f) {
-						touchPos = touchPos + ttouch.position;
+					Touch touch = Input.GetTouch(i);
+					if (touch.position.y > Screen.height*0.3f) {
+						touchPos = touchPos + touch.position;
 						touchNum++;
 					}
 				}
