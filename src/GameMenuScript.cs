@@ -31,22 +31,22 @@ public class GameMenuScript : MonoBehaviour {
         transform.rotation = Quaternion.Euler(0f, rotationY, 0f);
         // The menu follows head yaw lazily and stays within 60 degrees of it, e.g. at 75 degrees
         // it is pulled 15 degrees toward the head.
-        float dyfCameraY = Mathf.DeltaAngle(camera.eulerAngles.y, rotationY);
-        if (Mathf.Abs(dyfCameraY) > 60f)
+        float yawDifference = Mathf.DeltaAngle(camera.eulerAngles.y, rotationY);
+        if (Mathf.Abs(yawDifference) > 60f)
         {
-            rotationY -= (dyfCameraY - Mathf.Sign(dyfCameraY) * 60f);
+            rotationY -= (yawDifference - Mathf.Sign(yawDifference) * 60f);
         }
         // The menu is visible only while looking down. Alpha goes from 0 at 50 degrees from
         // straight down to 1 at 40 degrees or less.
-        float dyfCameraP = Vector3.Angle(Vector3.down, camera.forward);
-        if (dyfCameraP > 50f)
+        float angleFromDown = Vector3.Angle(Vector3.down, camera.forward);
+        if (angleFromDown > 50f)
         {
             rotationY = camera.eulerAngles.y;
             cg.alpha = 0f;
         }
         else
         {
-            cg.alpha = Mathf.Lerp(0f, 1f, (50f - dyfCameraP)/10f);
+            cg.alpha = Mathf.Lerp(0f, 1f, (50f - angleFromDown)/10f);
         }
     }
 

@@ -66,7 +66,7 @@ public class MayatnikScript : MonoBehaviour {
 		if(catchedCandy!=null)
 		{
 			// Reaches 1 one second after the catch, after which the candy sits exactly on the tip.
-			float t = (Time.time - timeCatched )*1;
+			float t = Time.time - timeCatched;
 			candyRb.isKinematic = true;
 			lastPos = candyRb.transform.position;
 			candyRb.transform.position = Vector3.Lerp(candyRb.transform.position, colliderPivot.position,t);
