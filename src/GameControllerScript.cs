@@ -511,7 +511,6 @@ public class GameControllerScript : MonoBehaviour
         if (episodeNum >= 0)
         {
             VRcontrollerScript.instance.useAdditionalRot = false;
-            bool needReloadPano = false;
             // The episode scene is reloaded only when the episode changes; moving between levels
             // of one episode keeps the scene.
             if (loadedSceneName != episodes[episodeNum].sceneName)
@@ -528,15 +527,6 @@ public class GameControllerScript : MonoBehaviour
                 {
                     skyboxes[i].material = episodes[episodeNum].skybox;
                 }
-            }
-            // needReloadPano is computed but nothing below reads it.
-            if (loadedLevel == null)
-            {
-                needReloadPano = true;
-            }
-            else if (loadedLevel.name != episodes[episodeNum].levels[levelNum].levelPrefab.name)
-            {
-                needReloadPano = true;
             }
             if (loadedLevel != null)
             {
